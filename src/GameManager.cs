@@ -13,6 +13,7 @@ public class GameManager : MonoBehaviour
         Pause,
         GameOver,
         Tutorial,
+        LevelComplete,
     }
 
     public int LevelCount = 10;
