@@ -178,9 +178,8 @@ public class GameManager : MonoBehaviour
         if (isWin)
         {
             // Win bonus is the mine's remaining HP as a percentage, e.g. 450 of 600 HP adds 75
-            // coins. If HP and FullHP are both integers the division truncates first, so only a
-            // full-health mine adds anything (100).
-            Player.Instance.Storage.CurrentCoins += (int)(Player.Instance.Mine.HP / Player.Instance.Mine.FullHP * 100);
+            // coins; the division is done in floats so a damaged mine adds its share too.
+            Player.Instance.Storage.CurrentCoins += (int)((float)Player.Instance.Mine.HP / Player.Instance.Mine.FullHP * 100);
             GameSound.Instance.PlaySound(GameSound.SoundType.Battle_Win, -1);
             StartCoroutine("PlayOutroWin");
         }

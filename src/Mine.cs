@@ -105,6 +105,7 @@ public class Mine : Structure
 
 	public void GrabMoney()
 	{
+		Player.Instance.Storage.CurrentCoins += CurrentGoldMined;
 		CurrentGoldMined = 0;
 	}
 

@@ -190,12 +190,12 @@ public class StatisticsManager : MonoBehaviour
     public void SetLocalRecord()
     {
         StatisticsData.LocalRecords.Add(StatisticsData.TimeSurvived);
-        // Sorting ascending then cutting from index 10 keeps the 10 shortest times; e.g. with 11
-        // entries the longest is dropped.
+        // Sorting ascending then cutting from the front keeps the 10 longest times; e.g. with 11
+        // entries the shortest is dropped.
         StatisticsData.LocalRecords.Sort();
         if (StatisticsData.LocalRecords.Count > 10)
         {
-            StatisticsData.LocalRecords.RemoveRange(10, StatisticsData.LocalRecords.Count - 10);
+            StatisticsData.LocalRecords.RemoveRange(0, StatisticsData.LocalRecords.Count - 10);
         }
 
         Save();

@@ -25,6 +25,7 @@ public class UIGameOver : MonoBehaviour
 	private float _startShowingScoreTime = 0.0f;
 	private bool _isWin = false;
 	private bool _isScoreAnimStarted = false;
+	private int _storedScore = 0;
 
 	#region IN-GAME_METHODS
 
@@ -41,6 +42,8 @@ public class UIGameOver : MonoBehaviour
 			_starsShown = 0;
 			EnableNewRecord(false);
 			_winStarsCount = LevelManager.Instance.StarAmount(GameManager.Instance.CurrentLVL, Player.Instance.Storage.CurrentCoins);
+			// Taken now: the level's stored score is overwritten with these coins right after this call.
+			_storedScore = GameManager.Instance.CurrentLVL < LevelManager.Instance.LevelData.Count ? LevelManager.Instance.LevelData[GameManager.Instance.CurrentLVL].Score : 0;
 			Win.SetActive(true);
 			Loose.SetActive(false);
 		}
@@ -129,8 +132,8 @@ public class UIGameOver : MonoBehaviour
 				if (_isWin) 
 				{
 					// The last level always counts as a new record; otherwise the coins must be
-					// higher than the stored level score.
-					if (GameManager.Instance.CurrentLVL + 1 == LevelManager.Instance.LevelData.Count || Player.Instance.Storage.CurrentCoins > LevelManager.Instance.LevelData[GameManager.Instance.CurrentLVL].Score) 
+					// higher than the level's score stored before this win.
+					if (GameManager.Instance.CurrentLVL + 1 == LevelManager.Instance.LevelData.Count || Player.Instance.Storage.CurrentCoins > _storedScore) 
 					{
 						EnableNewRecord(true);
 						NewRecordParticleSystem.Emit(NewRecordParticleSystem.maxParticles);
