@@ -138,6 +138,8 @@ public static class Host
             string stage = unit.EndPointReached ? "shooting" : unit.FunAnimationPlayed ? "to end" : unit.MiddlePointReached ? "taunting" : "to middle";
             s.AppendLine($"  enemy {u.EType} HP {u.HP}/{u.FullHP} at {unit.transform.position} {stage} on track {unit.Track.TapID}");
         }
+        if (gm.State == GameManager.GameState.MainMenu)
+            s.AppendLine($"menu: settings panel x {UIMainMenu.Instance.SettingsPanel.localPosition.x:0.00}, sound volume {GameSettings.Instance.SettingsData.SoundVolume}, music volume {GameSettings.Instance.SettingsData.MusicVolume}");
         var guys = UnityEngine.Object.FindObjectsOfType<MarchingGuyController>();
         if (guys.Length > 0)
             s.AppendLine("marching figures: " + string.Join(" ", guys.Select(g => g.MarchingGuyWeapon.Any(w => w.activeSelf) ? "armed" : "unarmed")));
