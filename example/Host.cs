@@ -140,6 +140,9 @@ public static class Host
         }
         if (gm.State == GameManager.GameState.MainMenu)
             s.AppendLine($"menu: settings panel x {UIMainMenu.Instance.SettingsPanel.localPosition.x:0.00}, sound volume {GameSettings.Instance.SettingsData.SoundVolume}, music volume {GameSettings.Instance.SettingsData.MusicVolume}");
+        var results = UnityEngine.Object.FindObjectsOfType<UIGameOver>().FirstOrDefault();
+        if (results != null)
+            s.AppendLine($"results: {(results.Win.activeSelf ? "win" : "lose")}, stars {results.Stars.Count(x => x.activeSelf)}, new record {(results.NewRecord.activeSelf ? "yes" : "no")}, next {(results.NextButton.activeSelf ? "yes" : "no")}");
         var guys = UnityEngine.Object.FindObjectsOfType<MarchingGuyController>();
         if (guys.Length > 0)
             s.AppendLine("marching figures: " + string.Join(" ", guys.Select(g => g.MarchingGuyWeapon.Any(w => w.activeSelf) ? "armed" : "unarmed")));

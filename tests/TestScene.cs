@@ -21,6 +21,27 @@ public static class TestScene
     public static T Find<T>(string name = null) where T : Component =>
         UnityEngine.Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
 
+    /// <summary>Plays the running level to its end: mass death on each wave, a tap on each tutorial.</summary>
+    public static void WinLevel()
+    {
+        for (int i = 0; i < 20000 && GameManager.Instance.State != GameManager.GameState.GameOver; i++)
+        {
+            if (GameManager.Instance.State == GameManager.GameState.Tutorial) Host.Tap(new Vector3(0, -2.3f, 0));
+            else if (EnemyManager.Instance.ActiveUnits.Count > 0 && AbilityManager.Instance.MassDeathStartTime == 0) Host.Click("MassDeathAbility");
+            Engine.Step();
+        }
+    }
+
+    public static string Capture(Action action)
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
     /// <summary>Starts level n (one-based) from the menu and runs until its first wave is on the field.</summary>
     public static void StartLevel(int level)
     {

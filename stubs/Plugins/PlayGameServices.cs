@@ -54,6 +54,8 @@ public static class PlayGameServices
 
     public static bool isSignedIn() => _signedIn;
 
+    public static void signOut() => _signedIn = false;
+
     public static void authenticate()
     {
         _signedIn = true;
