@@ -136,13 +136,16 @@ public static class Host
         {
             var u = unit.UnitData;
             string stage = unit.EndPointReached ? "shooting" : unit.FunAnimationPlayed ? "to end" : unit.MiddlePointReached ? "taunting" : "to middle";
-            s.AppendLine($"  enemy {u.EType} HP {u.HP}/{u.FullHP} at {unit.transform.position} {stage} on track {unit.Track.TapID}");
+            s.AppendLine($"  enemy {u.EType} HP {u.HP}/{u.FullHP} at {unit.transform.position} {stage} on track {unit.Track.TapID}{(unit.GetComponent<EnemyObstacleCollisions>()._isSlowed ? " slowed" : "")}");
         }
         if (gm.State == GameManager.GameState.MainMenu)
             s.AppendLine($"menu: settings panel x {UIMainMenu.Instance.SettingsPanel.localPosition.x:0.00}, sound volume {GameSettings.Instance.SettingsData.SoundVolume}, music volume {GameSettings.Instance.SettingsData.MusicVolume}");
         var results = UnityEngine.Object.FindObjectsOfType<UIGameOver>().FirstOrDefault();
         if (results != null)
             s.AppendLine($"results: {(results.Win.activeSelf ? "win" : "lose")}, stars {results.Stars.Count(x => x.activeSelf)}, new record {(results.NewRecord.activeSelf ? "yes" : "no")}, next {(results.NextButton.activeSelf ? "yes" : "no")}");
+        foreach (var group in UnityEngine.Object.FindObjectsOfType<UnitGroup>().Where(g => g.TapButton.gameObject.activeSelf))
+            s.AppendLine($"  target {group.name}/TapButton at {group.TapButton.position}" + (EnemyManager.Instance.UnitGroupsToDestroy.Contains(group) ? " marked" : "")
+                + (group.Tower.TargetGroup == group ? ", " + group.Tower.name + " aims at it" : ""));
         var guys = UnityEngine.Object.FindObjectsOfType<MarchingGuyController>();
         if (guys.Length > 0)
             s.AppendLine("marching figures: " + string.Join(" ", guys.Select(g => g.MarchingGuyWeapon.Any(w => w.activeSelf) ? "armed" : "unarmed")));
