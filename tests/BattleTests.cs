@@ -66,7 +66,8 @@ public class BattleTests
         Assert.True(taunting.Animators[0].GetCurrentAnimatorStateInfo(0).IsName("Enemy_T_Fun_Dance"));
         Assert.True(taunt.timesPlayed > 0);
         while (!taunting.EndPointReached) Engine.Step();
-        TestScene.Run("wait 1");
+        // The bullet flies one unit a second.
+        TestScene.Run("wait 2");
         Assert.Same(Player.Instance.TopRightTower.transform, taunting.ShootingTarget);
         Assert.True(Player.Instance.TopRightTower.HP < 200);
         Assert.Empty(Engine.Exceptions);
