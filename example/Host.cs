@@ -150,6 +150,9 @@ public static class Host
         if (guys.Length > 0)
             s.AppendLine("marching figures: " + string.Join(" ", guys.Select(g => g.MarchingGuyWeapon.Any(w => w.activeSelf) ? "armed" : "unarmed")));
         var ab = AbilityManager.Instance;
+        var placed = new[] { ab.LocalExplosionMinePool, ab.BarbedWirePool, ab.AirBombsPool, ab.SpeedSlowerPool, ab.MassDeathPool }
+            .SelectMany(p => p.Pool).Where(p => p.Obj.activeSelf).Select(p => p.Name + " at " + p.Obj.transform.position).ToList();
+        if (placed.Count > 0) s.AppendLine("placed: " + string.Join(", ", placed));
         var cd = UnityEngine.Object.FindObjectsOfType<UIAbilities>().FirstOrDefault();
         if (cd != null)
             s.AppendLine($"cool-downs: mine {cd.MiningCD.Value:0.00} wire {cd.BarbedWireCD.Value:0.00} airbomb {cd.LocalExplosionCD.Value:0.00} slowdown {cd.SpeedSlowCD.Value:0.00} massdeath {cd.KillAllCD.Value:0.00}"

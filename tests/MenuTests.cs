@@ -9,7 +9,7 @@ public class MenuTests
     static MarchingGuyController FirstFigure()
     {
         var pool = TestScene.Find<UIInterface>().MarchingGuysPool;
-        while (pool.Pool.All(p => !p.Obj.activeSelf)) Engine.Step();
+        TestScene.StepUntil(() => !(pool.Pool.All(p => !p.Obj.activeSelf)));
         return pool.Pool.First(p => p.Obj.activeSelf).Obj.GetComponent<MarchingGuyController>();
     }
 

@@ -18,6 +18,16 @@ public static class TestScene
         foreach (var command in commands) Host.Execute(command);
     }
 
+    /// <summary>Runs frames until the condition holds; fails after the given span of game time.</summary>
+    public static void StepUntil(Func<bool> condition, float maxSeconds = 30)
+    {
+        for (int i = 0; !condition(); i++)
+        {
+            if (i * Engine.FixedDelta > maxSeconds) throw new TimeoutException("condition not met in " + maxSeconds + " s");
+            Engine.Step();
+        }
+    }
+
     public static T Find<T>(string name = null) where T : Component =>
         UnityEngine.Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
 
@@ -43,9 +53,10 @@ public static class TestScene
     }
 
     /// <summary>Starts level n (one-based) from the menu and runs until its first wave is on the field.</summary>
-    public static void StartLevel(int level)
+    public static void StartLevel(int level, bool tutorials = true)
     {
         Run("click Play", "click " + level);
-        for (int i = 0; i < 1000 && WavesManager.Instance.CurrentWaveIndex < 0; i++) Engine.Step();
+        if (!tutorials) Find<UIInterface>().IsTutor1Shown = GameManager.Instance.IsTutor2Shown = true;
+        StepUntil(() => WavesManager.Instance.CurrentWaveIndex >= 0);
     }
 }
