@@ -130,7 +130,9 @@ public static class Host
             var hud = st.HUD;
             var on = new[] { hud.HPBar, hud.RepairButtonON, hud.RepairButtonOFF, hud.BuildButtonON }.Where(g => g.activeSelf).Select(g => g.name);
             string model = st.MainStructure.gameObject.activeSelf ? "intact" : st.DamageTransforms.FindIndex(d => d.gameObject.activeSelf) is int d && d >= 0 ? "damage " + d : "ruins";
-            s.AppendLine($"  {st.name}: HP {st.HP}/{st.FullHP} {(st.IsStructureBuilt ? "built" : "fallen")} {model} HUD[{(hud.IsFullHUDShowing ? "full" : "game")}: {string.Join(" ", on)}]");
+            var c = hud.HPSpriteBG.color;
+            string colour = c == gm.HPBarFullColor ? "full" : c == gm.HPBarHalfColor ? "half" : c == gm.HPBarBadColor ? "bad" : "-";
+            s.AppendLine($"  {st.name}: HP {st.HP}/{st.FullHP} {(st.IsStructureBuilt ? "built" : "fallen")} {model} HUD[{(hud.IsFullHUDShowing ? "full" : "game")} {colour}: {string.Join(" ", on)}]");
         }
         foreach (var unit in EnemyManager.Instance.ActiveUnits)
         {
