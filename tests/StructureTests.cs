@@ -43,6 +43,11 @@ public class StructureTests
         Assert.False(totem.HUD.RepairButtonON.activeSelf);
         Tap(new Vector3(-3, 0, 0));
         Assert.False(totem.HUD.IsFullHUDShowing);
+
+        // The same through a touch.
+        Input.AddTouch(new Touch { position = Camera.main.WorldToScreenPoint(tower.transform.position), phase = TouchPhase.Began });
+        Engine.Step();
+        Assert.True(tower.HUD.IsFullHUDShowing);
     }
 
     [Fact]

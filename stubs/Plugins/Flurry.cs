@@ -5,7 +5,6 @@ using System.Collections.Generic;
 public enum FlurryAdPlacement
 {
     FlurryAdTypeTopBanner,
-    FlurryAdTypeBottomBanner,
     FlurryAdTypeFullscreen,
     FlurryAdTypeInApp
 }
@@ -30,7 +29,7 @@ public static class FlurryAndroid
     }
 
     public static void checkIfAdIsAvailable(string space, FlurryAdPlacement placement, long timeout) =>
-        Console.WriteLine("[Flurry] no ad available for " + space);
+        Console.WriteLine("[Flurry] checking for an ad in " + space);
 
     public static void fetchAdsForSpace(string space, FlurryAdPlacement placement) =>
         Console.WriteLine("[Flurry] fetching ad for " + space);

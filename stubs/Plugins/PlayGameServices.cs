@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-public enum GPGLeaderboardTimeScope { Unknown = -1, Today = 1, ThisWeek = 2, AllTime = 3 }
+public enum GPGLeaderboardTimeScope { AllTime }
 
 public class GPGScore
 {

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine's player loop: lifecycle messages, frames, coroutines, scenes and
-// Instantiate. The host (example/ and tests/) registers scenes, loads one and steps the frames.
+// Stand-in for the Unity engine's player loop (messages, frames, coroutines, scenes, Instantiate), stepped by the host.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine's modules that the game calls: input, screen, application, debug,
-// resources, GUI, assets, audio, animation, particles, camera and physics (3D raycasts, 2D circle triggers).
+// Stand-in for the Unity engine's modules: input, screen, application, debug, assets, audio, animation, camera, physics.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,7 +168,6 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 point;
         public float distance;
-        public Transform transform => collider.transform;
     }
 
     public class Camera : Behaviour
@@ -239,13 +237,9 @@ namespace UnityEngine
     public class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
-        public Vector2 offset;
 
-        internal bool Overlaps(CircleCollider2D other)
-        {
-            Vector2 a = transform.position + (Vector3)offset, b = other.transform.position + (Vector3)other.offset;
-            return (a - b).magnitude <= WorldRadius + other.WorldRadius;
-        }
+        internal bool Overlaps(CircleCollider2D other) =>
+            ((Vector2)transform.position - (Vector2)other.transform.position).magnitude <= WorldRadius + other.WorldRadius;
 
         float WorldRadius
         {

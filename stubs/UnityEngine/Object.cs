@@ -21,7 +21,6 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         public override string ToString() => name;
@@ -48,8 +47,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] types)
         {
@@ -111,7 +108,6 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-        public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
 
         // Engine-side bookkeeping of the lifecycle messages.
         internal bool awoken, started, enableSent;
@@ -142,8 +138,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, methodName);
-
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
     }
 
     public class Transform : Component
