@@ -144,7 +144,8 @@ public static class Host
             s.AppendLine($"menu: settings panel x {UIMainMenu.Instance.SettingsPanel.localPosition.x:0.00}, sound volume {GameSettings.Instance.SettingsData.SoundVolume}, music volume {GameSettings.Instance.SettingsData.MusicVolume}");
         var results = UnityEngine.Object.FindObjectsOfType<UIGameOver>().FirstOrDefault();
         if (results != null)
-            s.AppendLine($"results: {(results.Win.activeSelf ? "win" : "lose")}, stars {results.Stars.Count(x => x.activeSelf)}, new record {(results.NewRecord.activeSelf ? "yes" : "no")}, next {(results.NextButton.activeSelf ? "yes" : "no")}");
+            s.AppendLine("results: " + (results.Win.activeSelf ? $"win, stars {results.Stars.Count(x => x.activeSelf)}, new record {(results.NewRecord.activeSelf ? "yes" : "no")}" : "lose")
+                + $", next {(results.NextButton.activeSelf ? "yes" : "no")}");
         foreach (var group in UnityEngine.Object.FindObjectsOfType<UnitGroup>().Where(g => g.TapButton.gameObject.activeSelf))
             s.AppendLine($"  target {group.name}/TapButton at {group.TapButton.position}" + (EnemyManager.Instance.UnitGroupsToDestroy.Contains(group) ? " marked" : "")
                 + (group.Tower.TargetGroup == group ? ", " + group.Tower.name + " aims at it" : ""));
