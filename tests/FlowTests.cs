@@ -45,12 +45,13 @@ public class FlowTests
 
         TestScene.Run("click MassDeathAbility");
         TestScene.StepUntil(() => WavesManager.Instance.CurrentWaveIndex == 1);
-        float damagedAt = 0;
-        foreach (var s in Game.AllStructures) s.HPChangedEvent += lowered => { if (damagedAt == 0) damagedAt = Time.time; };
+        // The second comes a second after the first damage in that wave.
+        TestScene.StepUntil(() => WavesManager.Instance.Waves[0][1].Damage > 0);
+        float damagedAt = Time.time;
         TestScene.StepUntil(() => Game.State == GameManager.GameState.Tutorial);
+        Assert.InRange(Time.time - damagedAt, 0.99f, 1.05f);
         Assert.NotNull(GameObject.Find("Tutorial2"));
         Assert.Equal(0f, Time.timeScale);
-        Assert.True(StatisticsManager.Instance.StatisticsData.OverallDamage > 0);
         TestScene.Run("tap 0 -2.3");
         Assert.Equal(GameManager.GameState.Battle, Game.State);
         Assert.Null(GameObject.Find("Tutorial2"));
@@ -82,7 +83,7 @@ public class FlowTests
         TestScene.Run("wait 0.2");
         Assert.False(Game.TrooperOutro.activeSelf);
         Assert.True(Results.Win.activeSelf);
-        Assert.Equal(new LevelManager.Level(475, 3).Score, LevelManager.Instance.LevelData.Single().Score);
+        Assert.Equal(475, LevelManager.Instance.LevelData.Single().Score);
         Assert.Equal(3, LevelManager.Instance.LevelData[0].Stars);
         Assert.Equal(475, PlayGameServices.Scores["PLACEHOLDER_LEADERBOARD_ID_1"]);
         Assert.Contains("Level_Completed_1_1", FlurryAndroid.Events);

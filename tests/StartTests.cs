@@ -7,27 +7,15 @@ public class StartTests
     [Theory]
     [InlineData(1280, 720, "2x", "SplashBackground2X")]
     [InlineData(1024, 768, "1x", "SplashBackground")]
-    public void SplashPicksTheArtDrawsItAndLoadsTheGame(int width, int height, string platform, string background)
+    public void SplashPicksTheArtDrawsItsBackgroundAndLoadsTheGame(int width, int height, string platform, string background)
     {
-        Host.Start(width, height, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "td-splash"));
-        // Host.Start runs the splash frame and the first frame of scene "2D".
+        // Host.Start runs the splash frame, which draws, and the first frame of scene "2D".
+        var output = TestScene.Capture(() => TestScene.Start(width, height));
+        Assert.Contains($"[Screen] splash {background} at (x:0, y:0, width:{width}, height:{height}), art {platform}", output);
         Assert.Equal(platform, tk2dSystem.CurrentPlatform);
         Assert.Null(GameObject.Find("SceneLoader"));
         Assert.NotNull(GameManager.Instance);
         Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
-    public void SplashDrawsTheBackgroundOfItsArtSize()
-    {
-        Engine.Reset();
-        Scenes.Register();
-        Screen.width = 1024;
-        Screen.height = 768;
-        Engine.LoadScene("Splash");
-        Engine.Step();
-        Assert.Equal("SplashBackground", GUI.drawn.Single().texture.name);
-        Assert.Equal(1024, GUI.drawn.Single().rect.width);
     }
 
     [Fact]
