@@ -34,7 +34,7 @@ public class AbilityTests
         Assert.True(trigger.enabled);
 
         var unit = UnitOn(1);
-        TestScene.StepUntil(() => !(unit.UnitData.HP > 0));
+        TestScene.StepUntil(() => unit.UnitData.HP <= 0);
         // The kill pays its XP (10) besides MineCost.
         Assert.Equal(coins + 10 + Abilities.MineCost, Player.Instance.Storage.CurrentCoins);
         Assert.False(trigger.enabled);
@@ -52,7 +52,7 @@ public class AbilityTests
         TestScene.Run("click MineAbility", "tap 2.8 -1.25", "wait 2");
         var unit = UnitOn(6);
         var mine = Abilities.LocalExplosionMinePool.Pool.Single(p => p.Obj.activeSelf).Obj;
-        TestScene.StepUntil(() => !(mine.GetComponent<CircleCollider2D>().enabled));
+        TestScene.StepUntil(() => !mine.GetComponent<CircleCollider2D>().enabled);
         TestScene.Run("wait 1");
         Assert.Equal(20, unit.UnitData.HP);
         Assert.Contains(unit, EnemyManager.Instance.ActiveUnits);
@@ -70,11 +70,11 @@ public class AbilityTests
         Assert.False(Abilities.IsBarbedWireEnabled);
         Assert.Equal(1, StatisticsManager.Instance.StatisticsData.WireTimesUsed);
 
-        TestScene.StepUntil(() => !(!unit.GetComponent<EnemyObstacleCollisions>()._isSlowed));
+        TestScene.StepUntil(() => unit.GetComponent<EnemyObstacleCollisions>()._isSlowed);
         Assert.Equal(speed * 0.5f, unit.UnitData.TravelSpeed, 4);
         TestScene.Run("wait 1.6");
         Assert.InRange(unit.UnitData.HP, 26, 28);
-        TestScene.StepUntil(() => !(wire.activeSelf));
+        TestScene.StepUntil(() => !wire.activeSelf);
         TestScene.Run("wait 1");
         Assert.Equal(speed, unit.UnitData.TravelSpeed, 4);
     }
@@ -122,9 +122,9 @@ public class AbilityTests
         float speed = unit.UnitData.TravelSpeed;
         TestScene.Run("click SlowDownAbility", "tap 2.6 -1.2");
         var field = Abilities.SpeedSlowerPool.Pool.Single(p => p.Obj.activeSelf).Obj;
-        TestScene.StepUntil(() => !(!unit.GetComponent<EnemyObstacleCollisions>()._isSlowed));
+        TestScene.StepUntil(() => unit.GetComponent<EnemyObstacleCollisions>()._isSlowed);
         Assert.Equal(speed * Abilities.SpeedSlowAbilityEffect, unit.UnitData.TravelSpeed, 4);
-        TestScene.StepUntil(() => !(field.activeSelf));
+        TestScene.StepUntil(() => !field.activeSelf);
         Engine.Step();
         Assert.Equal(speed, unit.UnitData.TravelSpeed, 4);
     }
@@ -141,7 +141,7 @@ public class AbilityTests
         Assert.Equal(coins, Player.Instance.Storage.CurrentCoins);
         Assert.DoesNotContain(Abilities.MassDeathPool.Pool, p => p.Obj.activeSelf);
 
-        TestScene.StepUntil(() => !(EnemyManager.Instance.ActiveUnits.Count == 0));
+        TestScene.StepUntil(() => EnemyManager.Instance.ActiveUnits.Count > 0);
         Abilities.MassDamage = 10;
         Abilities.MassDeathStartTime = 0;
         TestScene.Run("click MassDeathAbility", "wait 2.6");

@@ -60,12 +60,12 @@ public class BattleTests
 
         var taunting = units[0];
         var taunt = TestScene.Find<AudioSource>("Enemy_FunAnim1");
-        TestScene.StepUntil(() => !(!taunting.MiddlePointReached));
+        TestScene.StepUntil(() => taunting.MiddlePointReached);
         Assert.True(Vector3.Distance(taunting.Track.MiddlePoint.position, taunting.transform.position) < 0.04f);
         TestScene.Run("wait 0.1");
         Assert.True(taunting.Animators[0].GetCurrentAnimatorStateInfo(0).IsName("Enemy_T_Fun_Dance"));
         Assert.True(taunt.timesPlayed > 0);
-        TestScene.StepUntil(() => !(!taunting.EndPointReached));
+        TestScene.StepUntil(() => taunting.EndPointReached);
         // The bullet flies one unit a second.
         TestScene.Run("wait 2");
         Assert.Same(Player.Instance.TopRightTower.transform, taunting.ShootingTarget);
@@ -84,10 +84,10 @@ public class BattleTests
         Assert.Contains(group, EnemyManager.Instance.UnitGroupsToDestroy);
         Assert.Null(group.Tower.TargetGroup);
 
-        TestScene.StepUntil(() => !(!unit.MiddlePointReached));
+        TestScene.StepUntil(() => unit.MiddlePointReached);
         TestScene.Run("wait 0.1");
         Assert.Same(group, group.Tower.TargetGroup);
-        TestScene.StepUntil(() => !(unit.UnitData.HP > 0));
+        TestScene.StepUntil(() => unit.UnitData.HP <= 0);
         int coins = Player.Instance.Storage.CurrentCoins;
         Engine.Step();
         Assert.DoesNotContain(unit, EnemyManager.Instance.ActiveUnits);
@@ -199,7 +199,7 @@ public class BattleTests
         Assert.InRange(unit.transform.position.y + 0.07f - group.TapButton.position.y, -0.05f, 0.05f);
         Assert.Equal(new Vector3(2, 3, 0), group.getCentroid(new[] { new Vector3(1, 2, 0), new Vector3(3, 4, 0) }));
 
-        TestScene.StepUntil(() => !(!unit.MiddlePointReached));
+        TestScene.StepUntil(() => unit.MiddlePointReached);
         Assert.True(group.IsSomebodyReachedMiddlePoint);
         unit.UnitData.HP = 0;
         Assert.True(group.IsDestroyed);

@@ -9,7 +9,7 @@ public class MenuTests
     static MarchingGuyController FirstFigure()
     {
         var pool = TestScene.Find<UIInterface>().MarchingGuysPool;
-        TestScene.StepUntil(() => !(pool.Pool.All(p => !p.Obj.activeSelf)));
+        TestScene.StepUntil(() => pool.Pool.Any(p => p.Obj.activeSelf));
         return pool.Pool.First(p => p.Obj.activeSelf).Obj.GetComponent<MarchingGuyController>();
     }
 

@@ -30,7 +30,7 @@ public class StartTests
 
         // A figure comes out of its pool every 2 to 3 s, draws a weapon after WeaponEnableTime and goes back after 6 s.
         var pool = TestScene.Find<UIInterface>().MarchingGuysPool;
-        TestScene.StepUntil(() => !(pool.Pool.All(p => !p.Obj.activeSelf)));
+        TestScene.StepUntil(() => pool.Pool.Any(p => p.Obj.activeSelf));
         Assert.InRange(Time.time, 2f, 3.05f);
         var guy = pool.Pool.First(p => p.Obj.activeSelf).Obj.GetComponent<MarchingGuyController>();
         TestScene.Run("wait 2.9");
