@@ -103,7 +103,7 @@ public static class Scenes
         musicSource.clip = Resources.Load<AudioClip>("Music/MainTheme");
         Add<GameMusic>(music).GameMusicSource = musicSource;
 
-        var player = BuildField(out var towers);
+        BuildField(out var towers);
         var enemyManager = BuildEnemies(towers, out var waves);
         var abilityManager = BuildAbilities();
         var gui = BuildGui(sound, music, gameCenter, abilityManager, enemyManager, waves);
@@ -147,7 +147,7 @@ public static class Scenes
     static readonly string[] TowerNames = { "TopRightTower", "TopLeftTower", "BotRightTower", "BotLeftTower" };
     static readonly float[,] TowerPositions = { { 1.2f, 0.9f }, { -1.2f, 0.9f }, { 1.2f, -0.9f }, { -1.2f, -0.9f } };
 
-    static Player BuildField(out List<Tower> towers)
+    static void BuildField(out List<Tower> towers)
     {
         var field = Obj("Battlefield");
         Collider(Obj("Ground", field.transform, 0, 0, 5), 20, 20, "Untagged");
@@ -206,7 +206,6 @@ public static class Scenes
         totemHud.LocalExplosionOffText = Text("LocalExplosionOffText", totemHud.transform);
         totemHud.BarbedWireOnText = Text("BarbedWireOnText", totemHud.transform);
         totemHud.BarbedWireOffText = Text("BarbedWireOffText", totemHud.transform);
-        return player;
     }
 
     static T Structure<T>(string name, Transform field, float x, float y) where T : Structure
