@@ -14,6 +14,8 @@ public static class Host
 {
     public static bool Quitted { get; private set; }
 
+    static readonly Dictionary<string, string> Usages = new() { ["tap"] = "tap X Y", ["drag"] = "drag X1 Y1 X2 Y2", ["wait"] = "wait SECONDS", ["zoom"] = "zoom SIZE" };
+
     public static void Start(int width, int height, string saveFolder)
     {
         Engine.Reset();
@@ -42,6 +44,12 @@ public static class Host
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
         float F(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
+        int count = Usages.TryGetValue(words[0], out var usage) ? usage.Split(' ').Length - 1 : 0;
+        if (words.Length <= count || words.Skip(1).Take(count).Any(w => !float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
+        {
+            Console.WriteLine("usage: " + usage);
+            return true;
+        }
         switch (words[0])
         {
             case "click": Click(string.Join(" ", words.Skip(1))); break;
@@ -132,7 +140,7 @@ public static class Host
             string model = st.MainStructure.gameObject.activeSelf ? "intact" : st.DamageTransforms.FindIndex(d => d.gameObject.activeSelf) is int d && d >= 0 ? "damage " + d : "ruins";
             var c = hud.HPSpriteBG.color;
             string colour = c == gm.HPBarFullColor ? "full" : c == gm.HPBarHalfColor ? "half" : c == gm.HPBarBadColor ? "bad" : "-";
-            s.AppendLine($"  {st.name}: HP {st.HP}/{st.FullHP} {(st.IsStructureBuilt ? "built" : "fallen")} {model} HUD[{(hud.IsFullHUDShowing ? "full" : "game")} {colour}: {string.Join(" ", on)}]");
+            s.AppendLine($"  {st.name}: HP {st.HP}/{st.FullHP} {(st.IsStructureBuilt ? "built" : "fallen")} {model} HUD[{(hud.IsFullHUDShowing ? "full" : "game")} {colour}: {string.Join(" ", on)}] at {st.transform.position}");
         }
         foreach (var unit in EnemyManager.Instance.ActiveUnits)
         {
