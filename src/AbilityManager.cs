@@ -178,7 +178,9 @@ public class AbilityManager : MonoBehaviour {
     /// Commits the wire that the tap started.
     /// </summary>
     private void OnEnvironmentReleaseTapEventHandler(Vector3 endPosition) {
-        if (IsBarbedWireEnabled) {
+        // Reads the tap's own flag, so a wire is committed even if another ability was armed
+        // during the drag.
+        if (_isWirePlacingStarted) {
             if (_barbedWireSegment == null) return;
             if (!_barbedWireSegment.Obj.activeSelf)
                 _barbedWireSegment.Obj.SetActive(true);
@@ -313,9 +315,9 @@ public class AbilityManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Visits every child of each non-null enemy pool and skips the inactive ones. Units with HP of
-    /// at most MassDamage die. The rest take MassDamage. With the default 100500, a 300 HP unit
-    /// dies.
+    /// Visits every child of each non-null enemy pool and skips the inactive and dead ones. Units
+    /// with HP of at most MassDamage die. The rest take MassDamage. With the default 100500, a
+    /// 300 HP unit dies.
     /// </summary>
     public void KillAll() {
         for (int i = 0; i < EnemyManager.Instance.EnemiesPools.Count; i++) {
@@ -326,7 +328,7 @@ public class AbilityManager : MonoBehaviour {
                 for (int j = 0; j < pool.transform.childCount; j++) {
                     var enemy = pool.transform.GetChild(j).GetComponent<EnemyUnit>();
 
-                    if (enemy.gameObject.activeSelf) {
+                    if (enemy.gameObject.activeSelf && enemy.UnitData.HP > 0) {
                         if (MassDamage >= enemy.UnitData.HP) {
                             // XP is zeroed only while Death runs, then restored on the unit.
                             var xp = enemy.UnitData.XP;
@@ -349,8 +351,8 @@ public class AbilityManager : MonoBehaviour {
 
 
     /// <summary>
-    /// Returns degrees from the cosine scaled linearly, not the exact angle. (0,1) gives 90, (1,1)
-    /// gives about 26.4 and (0,-1) gives -90.
+    /// Returns the drag's angle from the x axis in degrees. (0,1) gives 90, (1,1) gives 45 and
+    /// (0,-1) gives -90.
     /// </summary>
     private float CalculateAngle(Vector2 startPoint, Vector2 endPoint) {
         Vector2 d = endPoint - startPoint;
@@ -359,10 +361,10 @@ public class AbilityManager : MonoBehaviour {
         var dot = Vector2.Dot(new Vector2(1, 0), d);
 
         if (d.y > 0) {
-            return 90 - (dot * 90);
+            return Mathf.Atan2(d.y, dot) * Mathf.Rad2Deg;
         }
         else if (d.y < 0) {
-            return -(90 - (dot * 90));
+            return -(Mathf.Atan2(-d.y, dot) * Mathf.Rad2Deg);
         }
 
         // Horizontal drags in either direction give 0. So do zero-length drags, because Normalize

@@ -17,8 +17,9 @@ public class BarbedWireController : MonoBehaviour
     public void OnEnable()
     {
         // Clears the timer on each pool reuse so a stale start time cannot expire the wire before
-        // PlaceBarbedWire is called.
+        // PlaceBarbedWire is called, and forgets the units of the last use.
         _barbedWirePlacedTime = 0;
+        _collidedUnits.Clear();
     }
 
     public void PlaceBarbedWire()

@@ -37,6 +37,7 @@ public class Bullet : MonoBehaviour
 				if (unit.UnitData.HP <= 0)
 				{
 					EnemyManager.Instance.BulletPools[(int) Type].Put(gameObject);
+					return;
 				}
 			}
 			else
@@ -46,6 +47,7 @@ public class Bullet : MonoBehaviour
 				if (structure.HP <= 0)
 				{
 					EnemyManager.Instance.BulletPools[(int)Type].Put(gameObject);
+					return;
 				}
 			}
 			
@@ -59,6 +61,8 @@ public class Bullet : MonoBehaviour
 					enemyUnit.DamageUnit(Damage);
 					enemyUnit.Animators[enemyUnit.LeftOrRightFlag].Play("Enemy_Trooper_Hit");
 
+					// Only the hit that kills counts in the statistics.
+					if (enemyUnit.UnitData.HP <= 0)
 					switch (enemyUnit.UnitData.EType)
 					{
 					case EnemyUnit.EnemyType.Marine:

@@ -21,7 +21,8 @@ public class EnemyObstacleCollisions : MonoBehaviour {
 
     void OnTriggerEnter2D(Collider2D collider)
     {
-        if (collider.name.ToLower().Contains("explosion") && !_unit.EndPointReached)
+        // A unit that is already dead or dying does not set the mine off.
+        if (collider.name.ToLower().Contains("explosion") && !_unit.EndPointReached && _unit.UnitData.HP > 0)
         {
             // Damage at least equal to the remaining HP counts as a kill, and only a kill pays
             // MineCost.

@@ -380,6 +380,9 @@ public class EnemyUnit : MonoBehaviour
 
         ShowDeathScores();
 
+        // Play takes effect on the next frame; until then the state is the old, perhaps looping one.
+        yield return null;
+
         while (Animators[LeftOrRightFlag].GetCurrentAnimatorStateInfo(0).normalizedTime < 1)
         {
             yield return null;

@@ -171,23 +171,26 @@ public class GameObjectPool : MonoBehaviour
 
     public GameObject GetRandomObject(Vector3 position, Quaternion rotation)
     {
-        // Obtaining item from the pool
-        GameObject nextObject = GetRandomPoolItem(position, rotation).Obj;
+        // Obtaining item from the pool; null when none is free
+        PoolItem poolItem = GetRandomPoolItem(position, rotation);
+        GameObject nextObject = poolItem != null ? poolItem.Obj : null;
 
         return nextObject;
     }
 
     public GameObject GetRandomObject(Vector3 position, Quaternion rotation, string wpName)
     {
-        // Obtaining item from the pool
-        GameObject nextObject = GetRandomPoolItem(position, rotation,wpName).Obj;
+        // Obtaining item from the pool; null when none is free
+        PoolItem poolItem = GetRandomPoolItem(position, rotation,wpName);
+        GameObject nextObject = poolItem != null ? poolItem.Obj : null;
 
         return nextObject;
     }
 
     public GameObject GetObjectByName(Vector3 position, Quaternion rotation, string name)
     {
-        return GetPoolItemByName(position, rotation, name).Obj;
+        PoolItem poolItem = GetPoolItemByName(position, rotation, name);
+        return poolItem != null ? poolItem.Obj : null;
     }
 
     /// <summary>
@@ -234,8 +237,9 @@ public class GameObjectPool : MonoBehaviour
     public PoolItem GetPoolItemByName(Vector3 position, Quaternion rotation, string name)
     {
         // A drawn item that does not match stays free and may be drawn again. The call returns
-        // only once a free item whose name contains name, ignoring case, comes up.
-        PoolItem poolItem = FindRandomFree();
+        // once a free item whose name contains name, ignoring case, comes up, and null when no
+        // free item matches.
+        PoolItem poolItem = FindFreePoolItems(name).Count > 0 ? FindRandomFree() : null;
 
         if(poolItem == null)
         {
@@ -283,9 +287,17 @@ public class GameObjectPool : MonoBehaviour
 
             if(containsName)
             {
-                // The rejected item stays inactive, so it can be drawn again. Repeats until a free
-                // item matches none of names.
-                return GetRandomPoolItemNotContainingNames(position, rotation, names);
+                // The rejected item stays inactive, so it can be drawn again. Repeats while a free
+                // item matches none of names; returns null when every free item matches one.
+                for(int i = 0; i < capacity; i++)
+                {
+                    if(IsFree(i) && !names.Exists(n => pool[i].Name.ToLower().Contains(n.ToLower())))
+                    {
+                        return GetRandomPoolItemNotContainingNames(position, rotation, names);
+                    }
+                }
+                Debug.LogWarning("Couldn't find item in " + transform.name);
+                return null;
             }
 
             // Removing from the pool (for deactivate) and activate
@@ -305,8 +317,8 @@ public class GameObjectPool : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the first related item without moving it. Related items follow relatedPoolItem
-    /// order, then pool order, so this relies on the list being non-empty.
+    /// Returns the first related item without moving it, or null when there is none. Related items
+    /// follow relatedPoolItem order, then pool order.
     /// </summary>
     public GameObjectPool.PoolItem GetFirstTightItem(PoolItem item, bool isActivate = true, string filterByNameContent = "")
     {
@@ -318,9 +330,9 @@ public class GameObjectPool : MonoBehaviour
             relatedItems = FilterRelatedPoolItemsByNameContent(relatedItems, filterByNameContent);
 
             // Getting first element
-            PoolItem returnItem = relatedItems[0];
+            PoolItem returnItem = relatedItems.Count > 0 ? relatedItems[0] : null;
 
-            if(isActivate)
+            if(isActivate && returnItem != null)
             {
                 returnItem.ActivateObject();
             }
@@ -342,10 +354,10 @@ public class GameObjectPool : MonoBehaviour
             List<PoolItem> relatedItems = FindRelatedPoolItems(multifiller, item);
             relatedItems = FilterRelatedPoolItemsByNameContent(relatedItems, filterByNameContent);
 
-            // Range(1, Count) skips index 0, so this needs at least two related items.
-            PoolItem returnItem = relatedItems[UnityEngine.Random.Range(1, relatedItems.Count)];
+            // Range(1, Count) skips index 0; with fewer than two related items there is none.
+            PoolItem returnItem = relatedItems.Count > 1 ? relatedItems[UnityEngine.Random.Range(1, relatedItems.Count)] : null;
 
-            if(isActivate)
+            if(isActivate && returnItem != null)
             {
                 returnItem.ActivateObject();
             }
@@ -367,12 +379,12 @@ public class GameObjectPool : MonoBehaviour
             List<PoolItem> relatedItems = FindRelatedPoolItems(multifiller, item);
             relatedItems = FilterRelatedPoolItemsByNameContent(relatedItems, filterByNameContent);
             
-            // The upper bound is exclusive, so rnd always indexes inside the list.
+            // The upper bound is exclusive, so rnd always indexes inside a non-empty list.
             int rnd = UnityEngine.Random.Range(0,relatedItems.Count);
 
-            PoolItem returnItem = relatedItems[rnd];
+            PoolItem returnItem = relatedItems.Count > 0 ? relatedItems[rnd] : null;
 
-            if(isActivate)
+            if(isActivate && returnItem != null)
             {
                 returnItem.ActivateObject();
             }
@@ -427,8 +439,12 @@ public class GameObjectPool : MonoBehaviour
         // No related items - just get random pool item
         if(relatedNames == null || relatedNames.Length == 0)
         {
-            // The fallback follows randomize and adds null when nothing is free.
-            items.Add(FindRandomPoolItem());
+            // The fallback follows randomize and adds nothing when nothing is free.
+            PoolItem freeItem = FindRandomPoolItem();
+            if(freeItem != null)
+            {
+                items.Add(freeItem);
+            }
             return items;
         }
 

@@ -17,6 +17,8 @@ public class SpeedSlowerController : MonoBehaviour
     public void PlaceSpeedSlower()
     {
         _speedSlowerPlacedTime = Time.time;
+        // A reused field forgets the units of its last use, whether it expired or was put back.
+        _collidedUnits.Clear();
     }
 
     void Update()

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 public class WavesManager : MonoBehaviour 
 {
@@ -35,16 +36,17 @@ public class WavesManager : MonoBehaviour
                 wave.EnemiesInWave.Add(new EnemyInWave { EnemyType = (EnemyUnit.EnemyType)int.Parse(grid[j, i]), FunType = int.Parse(funGrid[j, i])});
             }
             // Stats are read from the end of the row, so adding an enemy column never shifts them.
-            wave.TowerHP = float.Parse(grid[grid.GetUpperBound(0) - 10, i]);
-            wave.HPMultiplier = float.Parse(grid[grid.GetUpperBound(0) - 9, i]);
-            wave.XPMultiplier = float.Parse(grid[grid.GetUpperBound(0) - 8, i]);
-            wave.DamageMultiplier = float.Parse(grid[grid.GetUpperBound(0) - 7, i]);
-            wave.ReloadTimeMultiplier = float.Parse(grid[grid.GetUpperBound(0) - 6, i]);
-            wave.Delay = float.Parse(grid[grid.GetUpperBound(0) - 5, i]);
+            // The sheet writes decimals with a dot on every device.
+            wave.TowerHP = float.Parse(grid[grid.GetUpperBound(0) - 10, i], CultureInfo.InvariantCulture);
+            wave.HPMultiplier = float.Parse(grid[grid.GetUpperBound(0) - 9, i], CultureInfo.InvariantCulture);
+            wave.XPMultiplier = float.Parse(grid[grid.GetUpperBound(0) - 8, i], CultureInfo.InvariantCulture);
+            wave.DamageMultiplier = float.Parse(grid[grid.GetUpperBound(0) - 7, i], CultureInfo.InvariantCulture);
+            wave.ReloadTimeMultiplier = float.Parse(grid[grid.GetUpperBound(0) - 6, i], CultureInfo.InvariantCulture);
+            wave.Delay = float.Parse(grid[grid.GetUpperBound(0) - 5, i], CultureInfo.InvariantCulture);
             wave.Level = int.Parse(grid[grid.GetUpperBound(0) - 4, i]);
             wave.Star2 = int.Parse(grid[grid.GetUpperBound(0) - 3, i]);
             wave.Star3 = int.Parse(grid[grid.GetUpperBound(0) - 2, i]);
-            wave.Repair = float.Parse(grid[grid.GetUpperBound(0) - 1, i]);
+            wave.Repair = float.Parse(grid[grid.GetUpperBound(0) - 1, i], CultureInfo.InvariantCulture);
             // Waves are grouped by level in row order, so their order in the sheet is their spawn
             // order.
             if (!Waves.ContainsKey(wave.Level))

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -42,6 +43,10 @@ public class AbilityTests
         TestScene.Run("wait 0.8");
         Assert.False(mine.activeSelf);
         Assert.Equal(coins + 10 + Abilities.MineCost, Player.Instance.Storage.CurrentCoins);
+
+        // Mass death does not kill the unit that is still dying a second time.
+        TestScene.Run("click MassDeathAbility", "wait 2.6");
+        Assert.Equal(2, StatisticsManager.Instance.StatisticsData.EnemiesKilled);
     }
 
     [Fact]
@@ -77,6 +82,13 @@ public class AbilityTests
         TestScene.StepUntil(() => !wire.activeSelf);
         TestScene.Run("wait 1");
         Assert.Equal(speed, unit.UnitData.TravelSpeed, 4);
+
+        // The same wire, reused away from the unit, forgets it.
+        Abilities.BarbedWireStartTime = 0;
+        TestScene.Run("click WireAbility", "drag -3 0 -3 0.5");
+        Assert.True(wire.activeSelf);
+        TestScene.StepUntil(() => !wire.activeSelf);
+        Assert.Equal(speed, unit.UnitData.TravelSpeed, 4);
     }
 
     [Fact]
@@ -89,7 +101,7 @@ public class AbilityTests
             TestScene.Run("click WireAbility", drag);
             return Abilities.BarbedWirePool.Pool.Last(p => p.Obj.activeSelf).Obj.transform.localRotation.eulerAngles.z;
         }
-        Assert.Equal(26.36f, Angle("drag 2 0 3 1"), 1);
+        Assert.Equal(45f, Angle("drag 2 0 3 1"), 1);
         Assert.Equal(-90f, Angle("drag 2 -0.2 2 -1"), 1);
         Assert.Equal(0f, Angle("drag 2 0.3 1.5 0.3"), 1);
     }
@@ -127,6 +139,13 @@ public class AbilityTests
         TestScene.StepUntil(() => !field.activeSelf);
         Engine.Step();
         Assert.Equal(speed, unit.UnitData.TravelSpeed, 4);
+
+        // The same field, reused away from the unit, forgets it.
+        Abilities.SlowSpeedStartTime = 0;
+        TestScene.Run("click SlowDownAbility", "tap -3 0");
+        Assert.True(field.activeSelf);
+        TestScene.StepUntil(() => !field.activeSelf);
+        Assert.Equal(speed, unit.UnitData.TravelSpeed, 4);
     }
 
     [Fact]
@@ -134,12 +153,19 @@ public class AbilityTests
     {
         Battle();
         int coins = Player.Instance.Storage.CurrentCoins;
+        var unit = UnitOn(6);
         TestScene.Run("click MassDeathAbility", "wait 2.4");
         Assert.Equal(2, EnemyManager.Instance.ActiveUnits.Count);
         TestScene.Run("wait 0.2");
         Assert.Empty(EnemyManager.Instance.ActiveUnits);
         Assert.Equal(coins, Player.Instance.Storage.CurrentCoins);
         Assert.DoesNotContain(Abilities.MassDeathPool.Pool, p => p.Obj.activeSelf);
+
+        // A mine armed under a dying unit does not go off.
+        TestScene.Run("click MineAbility", FormattableString.Invariant($"tap {unit.transform.position.x} {unit.transform.position.y}"), "wait 2.1");
+        Assert.True(Abilities.LocalExplosionMinePool.Pool.Single(p => p.Obj.activeSelf).Obj.GetComponent<CircleCollider2D>().enabled);
+        Assert.Equal(2, StatisticsManager.Instance.StatisticsData.EnemiesKilled);
+        Assert.Equal(coins, Player.Instance.Storage.CurrentCoins);
 
         TestScene.StepUntil(() => EnemyManager.Instance.ActiveUnits.Count > 0);
         Abilities.MassDamage = 10;

@@ -115,20 +115,38 @@ public class BattleTests
 
         StatisticsManager.Instance.StatisticsData.KilledMarines = 99;
         var other = EnemyManager.Instance.ActiveUnits[0];
-        var bullet = EnemyManager.Instance.BulletPools[(int)EnemyUnit.EnemyType.Tower].GetRandomPoolItem(other.HitPoint.position, Quaternion.identity).Obj.GetComponent<Bullet>();
-        bullet.Target = other.transform;
-        bullet.Type = EnemyUnit.EnemyType.Tower;
-        bullet.Damage = 5;
-        Engine.Step();
+        Bullet Hit(int damage)
+        {
+            var bullet = EnemyManager.Instance.BulletPools[(int)EnemyUnit.EnemyType.Tower].GetRandomPoolItem(other.HitPoint.position, Quaternion.identity).Obj.GetComponent<Bullet>();
+            bullet.Target = other.transform;
+            bullet.Type = EnemyUnit.EnemyType.Tower;
+            bullet.Damage = damage;
+            Engine.Step();
+            return bullet;
+        }
+        // Only the hit that kills counts.
+        Hit(5);
+        Assert.Equal(99, StatisticsManager.Instance.StatisticsData.KilledMarines);
+        Hit(25);
         Assert.Equal(100, StatisticsManager.Instance.StatisticsData.KilledMarines);
         Assert.Contains("PLACEHOLDER_ACHIEVEMENT_ID_3", PlayGameServices.Achievements);
         Assert.Contains("Killed_100_Marines", FlurryAndroid.Events);
+        // A bullet that reaches a unit already dead goes back without hitting it.
+        Assert.False(Hit(5).gameObject.activeSelf);
+        Assert.Equal(100, StatisticsManager.Instance.StatisticsData.KilledMarines);
     }
 
     [Fact]
     public void WavesAreReadFromTheSheetsGroupedByLevel()
     {
-        TestScene.Start();
+        // A device whose decimals are written with a comma still reads the sheet's dots.
+        var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+        culture.NumberFormat.NumberDecimalSeparator = ",";
+        culture.NumberFormat.NumberGroupSeparator = ".";
+        var previous = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = culture;
+        try { TestScene.Start(); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = previous; }
         var waves = WavesManager.Instance.Waves;
         Assert.Equal(new[] { 0, 1, 2 }, waves.Keys.OrderBy(k => k));
         Assert.Equal(new[] { 2, 3, 2 }, new[] { waves[0].Count, waves[1].Count, waves[2].Count });

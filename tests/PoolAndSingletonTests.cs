@@ -51,6 +51,9 @@ public class PoolAndSingletonTests
         // Two bazookas are still free; only marines would be left after them.
         for (int i = 0; i < 2; i++)
             Assert.Equal("Bazooka", pool.GetRandomPoolItemNotContainingNames(Vector3.zero, Quaternion.identity, new List<string> { "marine" }).Name);
+        // Only marines are free now.
+        Assert.Null(pool.GetRandomPoolItemNotContainingNames(Vector3.zero, Quaternion.identity, new List<string> { "marine" }));
+        Assert.Null(pool.GetPoolItemByName(Vector3.zero, Quaternion.identity, "baz"));
         Assert.True(pool.Put(bazooka));
         Assert.False(bazooka.Obj.activeSelf);
         Assert.False(pool.Put(new GameObject("stranger")));
@@ -71,9 +74,15 @@ public class PoolAndSingletonTests
         Assert.Equal("Bazooka", pool.GetRandomTightItem(marine, true, "baz").Name);
         // Two of the three were activated by the calls above.
         Assert.Single(pool.FindFreePoolItems("bazooka"));
-        // A prefab with no related items falls back to any free item.
+        // None past the first, and none that the filter leaves.
+        Assert.Null(pool.GetNotFirstTightItem(marine));
+        Assert.Null(pool.GetFirstTightItem(marine, true, "tank"));
+        Assert.Null(pool.GetRandomTightItem(marine, true, "tank"));
+        // A prefab with no related items falls back to any free item, and to none when none is free.
         var bazooka = pool.Pool.First(p => p.Name == "Bazooka");
         Assert.NotNull(pool.GetFirstTightItem(bazooka, false));
+        foreach (var item in pool.Pool) item.Obj.SetActive(true);
+        Assert.Null(pool.GetFirstTightItem(bazooka));
     }
 
     [Fact]
@@ -97,6 +106,7 @@ public class PoolAndSingletonTests
         Assert.Equal(3, new[] { a, b, c }.Distinct().Count());
         Assert.Null(pool.GetRandomFreeItem());
         Assert.Null(pool.GetRandomPoolItem(Vector3.zero, Quaternion.identity));
+        Assert.Null(pool.GetRandomObject(Vector3.zero, Quaternion.identity));
 
         // An empty pool is made when no filler is set.
         var empty = new GameObject("Empty").AddComponent<GameObjectPool>();
