@@ -38,7 +38,7 @@ public class FlurryAndroidAdapter : BaseFlurryAdapter<FlurryAndroidAdapter>
 
     public override void DisplayAdForSpace(string space, FlurryAdPlace adPlace)
     {
-        FlurryAndroid.displayAd("space", FlurryAdPlacement.FlurryAdTypeInApp, 1000);
+        FlurryAndroid.displayAd(space, AdPlaceToAdPlacement(adPlace), 1000);
         Debug.Log("----------------------> DISPLAYING AD FOR SPACE !!!! <----------------------");
     }
 

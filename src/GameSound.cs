@@ -75,10 +75,12 @@ public class GameSound : MonoBehaviour
 
 	void Start()
 	{
-		// Adding all the audio sources from the child laying in the prefab
+		// Adding the audio sources from the child laying in the prefab that Awake has not added
 		for (int i = 0; i < transform.childCount; i++)
 		{
-			SoundsAudioSources.Add(transform.GetChild(i).GetComponent<AudioSource>());
+			var source = transform.GetChild(i).GetComponent<AudioSource>();
+			if (!SoundsAudioSources.Contains(source))
+				SoundsAudioSources.Add(source);
 		}
 	}
 

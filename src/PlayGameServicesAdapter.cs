@@ -90,7 +90,8 @@ public class PlayGameServicesAdapter : BaseGameCenterAdapter<PlayGameServicesAda
         for (int i = 0; i < leaderboardIds.Length; i++)
         {
             Debug.Log(leaderboardIds[i]);
-            PlayGameServices.loadScoresForLeaderboard(leaderboardIds[i], GPGLeaderboardTimeScope.AllTime, false, false);
+            // Callers pass iOS-style IDs, as for ReportScore.
+            PlayGameServices.loadScoresForLeaderboard(GetLeaderboardIDFromIOS(leaderboardIds[i]), GPGLeaderboardTimeScope.AllTime, false, false);
         }
     }
 

@@ -91,6 +91,7 @@ public class UIGameHUD : MonoBehaviour
 		else if (elapsedTime < 0.0f) 
 		{
 			_startAnimTime = 0.0f;
+			_direction = 1;
 		}
 
 		return result;

@@ -49,6 +49,7 @@ public class UIGameOver : MonoBehaviour
 		}
 		else
 		{
+			_isWin = false;
 			Win.SetActive(false);
 			Loose.SetActive(true);
 		}
@@ -173,8 +174,8 @@ public class UIGameOver : MonoBehaviour
 	private float AnimatedScore () 
 	{
 		float maxScale = Player.Instance.Storage.CurrentCoins;
-		// This ratio is always 1 when coins are non-zero.
-		float speedModifier = maxScale/maxScale;
+		// This ratio is always 1; zero coins count up over the same 2 s.
+		float speedModifier = maxScale != 0 ? maxScale/maxScale : 1.0f;
 
 		float elapsedTime = Time.time - _startShowingScoreTime;
 

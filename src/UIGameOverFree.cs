@@ -47,6 +47,7 @@ public class UIGameOverFree : MonoBehaviour
 		}
 		else
 		{
+			_isWin = false;
 			Win.SetActive(false);
 			Loose.SetActive(true);
 		}
@@ -182,7 +183,7 @@ public class UIGameOverFree : MonoBehaviour
 	private float AnimatedScore () 
 	{
 		float maxScale = Player.Instance.Storage.CurrentCoins;
-		float speedModifier = maxScale/maxScale;
+		float speedModifier = maxScale != 0 ? maxScale/maxScale : 1.0f;
 		
 		float elapsedTime = Time.time - _startShowingScoreTime;
 		

@@ -147,8 +147,8 @@ public class UIStructureHUDD : MonoBehaviour
 					return;
 				}
 			}
-			// Between zero and the repair cost the buttons keep their previous state.
-			if (Player.Instance.Storage.CurrentCoins <= 0)
+			// Up to the repair cost, or with no level loaded, only the off button shows.
+			if (GameManager.Instance.CurrentLVL == -1 || Player.Instance.Storage.CurrentCoins <= WavesManager.Instance.Waves[GameManager.Instance.CurrentLVL][0].Repair)
 			{
 				if (RepairButtonON.activeSelf || !RepairButtonOFF.activeSelf)
 				{

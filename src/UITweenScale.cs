@@ -45,7 +45,7 @@ public class UITweenScale : MonoBehaviour
 		if(_direction < 0)
 			normalizedTime = AnimationDuration - normalizedTime;
 		
-		float newValue = Tween.Apply(Tween.QuadEaseIn, normalizedTime, 0, max, AnimationDuration * totalScale);
+		float newValue = Tween.Apply(Tween.QuadEaseIn, normalizedTime, MinScale, max, AnimationDuration * totalScale);
 
 		// With AnimationDuration 1, scale grows for one second, the direction flips, and it
 		// shrinks for one more second.
@@ -58,6 +58,7 @@ public class UITweenScale : MonoBehaviour
 		else if(normalizedTime < 0)
 		{
 			_startAnimTime = 0;
+			_direction = 1;
 		}
 		
 		return newValue;

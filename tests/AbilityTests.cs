@@ -184,7 +184,8 @@ public class AbilityTests
         Assert.Equal(0.5f, bars.MiningCD.Value, 1);
         TestScene.Run("click MineAbility");
         Assert.False(Abilities.IsMiningEnabled);
-        Assert.Equal(2, recharge.timesPlayed);
+        // Played once: each source is listed once.
+        Assert.Equal(1, recharge.timesPlayed);
         TestScene.Run("wait 2.6");
         Assert.Equal(0f, Abilities.MiningStartTime);
 

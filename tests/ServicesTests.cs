@@ -25,7 +25,7 @@ public class ServicesTests
         TestScene.Run("wait 5.5");
         Assert.Equal(LevelManager.Instance.LevelData[0].Score, PlayGameServices.Scores["PLACEHOLDER_LEADERBOARD_ID_1"]);
 
-        GameCenterController.Adapter.GetLeaderboards(new[] { "PLACEHOLDER_LEADERBOARD_ID_1" });
+        GameCenterController.Adapter.GetLeaderboards(new[] { "notewar.leaderboard.1" });
         var board = GameCenterController.Adapter.Leaderboards["notewar.leaderboard.1"];
         Assert.Equal(LevelManager.Instance.LevelData[0].Score, board.LeaderboardScores.Single().Value);
         Assert.Empty(Engine.Exceptions);
@@ -45,7 +45,7 @@ public class ServicesTests
         PlayGameServices.signOut();
         adapter.ReportScore("notewar.leaderboard.1", 9);
         adapter.ReportAchievement("notewar.achievement.1", 100);
-        adapter.GetLeaderboards(new[] { "PLACEHOLDER_LEADERBOARD_ID_2" });
+        adapter.GetLeaderboards(new[] { "notewar.leaderboard.2" });
         Assert.False(PlayGameServices.Scores.ContainsKey("PLACEHOLDER_LEADERBOARD_ID_1"));
         Assert.Single(PlayGameServices.Achievements);
         Assert.Empty(adapter.Leaderboards);
@@ -117,6 +117,7 @@ public class ServicesTests
         TestScene.Run("wait 5.5");
         Assert.Contains("Enemy_Killed", FlurryAndroid.Events);
         Assert.Contains("Level_Completed_1_1", FlurryAndroid.Events);
+        Assert.Contains("[Flurry] ad FlurryAdTypeTopBanner in Menu", TestScene.Capture(() => FlurryController.Instance.DisplayAdForSpace("Menu", FlurryAdPlace.Top)));
     }
 
     [Fact]

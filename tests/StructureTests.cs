@@ -75,6 +75,17 @@ public class StructureTests
         Assert.False(tower.DamageTransforms[0].gameObject.activeSelf);
         Assert.Equal(GameManager.Instance.HPBarBadColor, tower.HUD.HPSpriteBG.color);
         Assert.Equal(150, StatisticsManager.Instance.StatisticsData.OverallDamage);
+
+        // With fewer coins than the repair rate only the off buttons show, on both HUD kinds.
+        Player.Instance.Mine.BaseGoldProduction = 0;
+        Player.Instance.Mine.BuildStructure();
+        Player.Instance.Storage.CurrentCoins = 1;
+        var armory = Structure("Armory");
+        var old = armory.GetComponentInChildren<UIStructureHUD>();
+        armory.DamageStructure(100);
+        Engine.Step();
+        Assert.Equal((false, true), (armory.HUD.RepairButtonON.activeSelf, armory.HUD.RepairButtonOFF.activeSelf));
+        Assert.Equal((false, true), (old.RepairButtonON.activeSelf, old.RepairButtonOFF.activeSelf));
     }
 
     [Fact]
