@@ -22,7 +22,7 @@ public class GameManager : MonoBehaviour
     public Color HPBarBadColor = Color.red;
     public Color LevelFinishedColor = Color.yellow;
     public Color LevelNotFinishedColor = Color.red;
-    public Color LevelFreeColor = new Color(29, 158, 22);
+    public Color LevelFreeColor = new Color(29 / 255f, 158 / 255f, 22 / 255f);
 
     [HideInInspector] public int WaveCount;
 
@@ -318,9 +318,10 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        // Touch input runs alongside the mouse path above; only the first touch is read.
+        // Touch input runs when the mouse path above has not run this frame, as on devices that
+        // also report touches as mouse clicks; only the first touch is read.
         int fingerCount = Input.touchCount;
-        if (fingerCount > 0)
+        if (fingerCount > 0 && !Input.GetMouseButtonDown(0) && !Input.GetMouseButton(0) && !Input.GetMouseButtonUp(0))
         {
             Touch touch = Input.GetTouch(0);
             Ray ray = Camera.main.ScreenPointToRay(touch.position);

@@ -114,7 +114,7 @@ public class Mine : Structure
 	{
 		if (GoldPruductionUpgrades.Count > MaxLVL)
 		{
-			GoldPruductionUpgrades.RemoveRange(0, MaxLVL + 1);
+			GoldPruductionUpgrades.RemoveRange(MaxLVL, GoldPruductionUpgrades.Count - MaxLVL);
 		}
 		else if (GoldPruductionUpgrades.Count < MaxLVL)
 		{

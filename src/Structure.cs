@@ -171,6 +171,8 @@ public class Structure : MonoBehaviour
 		if (UpgradePrices[LVL - 1] <= Player.Instance.Storage.CurrentCoins)
 		{
 			ChangeUpgradeState(LVL);
+			// The upgrade raises the HP cap as well, so it adds HP at full health too.
+			BaseHP += UpgradeStructureHP[LVL - 1];
 			HP += UpgradeStructureHP[LVL - 1];
 			Player.Instance.Storage.CurrentCoins -= UpgradePrices[LVL - 1];
 
@@ -217,7 +219,8 @@ public class Structure : MonoBehaviour
 		// model 0 shows, below that model 1 shows.
 		if (hp >= FullHP * 0.66f)
 		{
-			MainStructure.gameObject.SetActive(true);
+			// An upgrade model that is showing stays in place of the main one.
+			MainStructure.gameObject.SetActive(!UpgradeTransforms.Exists(t => t.gameObject.activeSelf));
 			foreach (Transform transformm in DamageTransforms)
 			{
 				transformm.gameObject.SetActive(false);
@@ -328,6 +331,7 @@ public class Structure : MonoBehaviour
 	{    
 		HP = 0;
 		LVL = 0;
+		_isFullyUpgraded = false;
 		ChangeDamageState();
 		ChangeUpgradeState();
         // Counted only when a built structure is lost, so destroying one that is already down adds
@@ -403,11 +407,11 @@ public class Structure : MonoBehaviour
 		// Hidden until the Battle state shows it.
 		gameObject.SetActive(false);
 		GameManager.Instance.OnGameStateChangedEvent += OnGameStateChangedEventHandler;
-		// Extra leading entries are removed when there are more than MaxLVL upgrade entries.
+		// Entries past MaxLVL are removed when there are more than MaxLVL upgrade entries.
 		if ((UpgradeStructureHP.Count > MaxLVL))
 		{
-            UpgradePrices.RemoveRange(0, MaxLVL + 1);
-            UpgradeStructureHP.RemoveRange(0, MaxLVL + 1);
+            UpgradePrices.RemoveRange(MaxLVL, UpgradePrices.Count - MaxLVL);
+            UpgradeStructureHP.RemoveRange(MaxLVL, UpgradeStructureHP.Count - MaxLVL);
 		}
     
 	}

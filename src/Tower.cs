@@ -101,6 +101,7 @@ public class Tower : Structure
 	protected override void OnDestroy()
 	{
 		LVLUpEvent -= OnTowerUpgradeHandler;
+		GameManager.Instance.OnGameStateChangedEvent -= OnGameStateChangedEventHandler;
 
 		base.OnDestroy();
 	}
@@ -123,7 +124,7 @@ public class Tower : Structure
 	{
 		if (TowerDamageUpgrades.Count > MaxLVL)
 		{
-			TowerDamageUpgrades.RemoveRange(0, MaxLVL+1);
+			TowerDamageUpgrades.RemoveRange(MaxLVL, TowerDamageUpgrades.Count-MaxLVL);
 		}
 
 		Damage = BaseDamage;
@@ -242,7 +243,7 @@ public class Tower : Structure
 			else
 			{
 				TargetGroup = null;
-				EnemyManager.Instance.UnitGroupsToDestroy.RemoveAt(i);
+				EnemyManager.Instance.UnitGroupsToDestroy.RemoveAt(i--);
 			}
 		}
 	}

@@ -45,9 +45,17 @@ public class StructureTests
         Assert.False(totem.HUD.IsFullHUDShowing);
 
         // The same through a touch.
-        Input.AddTouch(new Touch { position = Camera.main.WorldToScreenPoint(tower.transform.position), phase = TouchPhase.Began });
+        var point = Camera.main.WorldToScreenPoint(tower.transform.position);
+        Input.AddTouch(new Touch { position = point, phase = TouchPhase.Began });
         Engine.Step();
         Assert.True(tower.HUD.IsFullHUDShowing);
+        // A touch that the device also reports as a click toggles once.
+        Input.AddTouch(new Touch { position = point, phase = TouchPhase.Began });
+        Input.PressMouse(point);
+        Engine.Step();
+        Input.ReleaseMouse(point);
+        Engine.Step();
+        Assert.False(tower.HUD.IsFullHUDShowing);
     }
 
     [Fact]
