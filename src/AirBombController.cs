@@ -9,7 +9,7 @@ public class AirBombController : MonoBehaviour
     private float _startAnimTime;
 
     public float AnimationDuration = 1.0f;
-    private float _activteTime = 2.5f;
+    private float _activateTime = 2.5f;
     private float _lifetimeStart;
 
     private Animation _animation;
@@ -36,7 +36,7 @@ public class AirBombController : MonoBehaviour
 	    if (_startAnimTime != 0)
 	    {
 	        var duration = (Time.time - _startAnimTime);
-	        if (duration >= _activteTime)
+	        if (duration >= _activateTime)
 	        {
 	            _startAnimTime = 0;
                 // Enemies only take bomb damage through this collider, so the hit window is the

@@ -257,14 +257,14 @@ public class EnemyUnit : MonoBehaviour
             for (int i = 0; i < viableTargets.Count; i++)
             {
                 // Distance ignores z so depth layering does not affect which target is nearest.
-                Vector3 diff = new Vector3(
+                Vector3 targetPosition = new Vector3(
                     viableTargets[i].transform.position.x,
                     viableTargets[i].transform.position.y,
                     0);
 
                 Vector3 position = new Vector3(transform.position.x, transform.position.y, 0);
 
-                float curDistance = Vector3.Distance(diff, position);
+                float curDistance = Vector3.Distance(targetPosition, position);
 
                 if (curDistance < distance)
                 {

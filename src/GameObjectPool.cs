@@ -128,27 +128,27 @@ public class GameObjectPool : MonoBehaviour
     }
 
     /// <summary>
-    /// Picks uniformly among free items in two passes. For example, with free slots 1, 4 and 6, num
-    /// is 3; a sample of 2 is decremented at 1 and 4, then drops below zero at 6.
+    /// Picks uniformly among free items in two passes. For example, with free slots 1, 4 and 6,
+    /// freeCount is 3; a sample of 2 is decremented at 1 and 4, then drops below zero at 6.
     /// </summary>
     private PoolItem FindRandomFree()
     {
-        int num = 0;
+        int freeCount = 0;
         for(int i = 0; i < capacity; i++)
         {
             if(IsFree(i))
             {
-                num++;
+                freeCount++;
             }
         }
 
-        if(num == 0)
+        if(freeCount == 0)
         {
             return null;
         }
 
-        // The int overload excludes the upper bound, so sample runs from 0 to num - 1.
-        int sample = UnityEngine.Random.Range(0, num);
+        // The int overload excludes the upper bound, so sample runs from 0 to freeCount - 1.
+        int sample = UnityEngine.Random.Range(0, freeCount);
         for(int i = 0; i < capacity; i++)
         {
             if(IsFree(i))
@@ -423,7 +423,7 @@ public class GameObjectPool : MonoBehaviour
         List<PoolItem> items = new List<PoolItem>();
 
         // Find relatedPoolItems name's for specified name (item)
-        GameObject[] relatedNames = null;
+        GameObject[] relatedPrefabs = null;
         for(int i = 0; i < filler.items.Length; i++)
         {
             MultiGameObjectsPoolFillerItem fillerItem = filler.items[i];
@@ -431,13 +431,13 @@ public class GameObjectPool : MonoBehaviour
             // that name is used.
             if(fillerItem.prefab.name == item.Name)
             {
-                relatedNames = fillerItem.relatedPoolItem;
+                relatedPrefabs = fillerItem.relatedPoolItem;
                 break;
             }
         }
 
         // No related items - just get random pool item
-        if(relatedNames == null || relatedNames.Length == 0)
+        if(relatedPrefabs == null || relatedPrefabs.Length == 0)
         {
             // The fallback follows randomize and adds nothing when nothing is free.
             PoolItem freeItem = FindRandomPoolItem();
@@ -449,7 +449,7 @@ public class GameObjectPool : MonoBehaviour
         }
 
         // Find related pool items
-        foreach(GameObject name in relatedNames)
+        foreach(GameObject relatedPrefab in relatedPrefabs)
         {
             
             for(int i = 0; i < capacity; i++)
@@ -458,7 +458,7 @@ public class GameObjectPool : MonoBehaviour
                 // adds its instances only once.
                 if(!items.Contains(pool[i]))
 				{
-					if(name.name == pool[i].Name)
+					if(relatedPrefab.name == pool[i].Name)
 					{
 						if(IsFree(i))
 						{

@@ -226,7 +226,7 @@ public class Tower : Structure
 				&& !UnitGroups[i].IsDestroyed
 				&& UnitGroups[i].IsSomebodyReachedMiddlePoint)
 			{
-				SeTagetGroup(UnitGroups[i]);
+				SetTargetGroup(UnitGroups[i]);
 				return;
 			}
 		}
@@ -237,7 +237,7 @@ public class Tower : Structure
 			{
 				if (EnemyManager.Instance.UnitGroupsToDestroy[i].IsSomebodyReachedMiddlePoint )
 				{
-					SeTagetGroup(EnemyManager.Instance.UnitGroupsToDestroy[i]);
+					SetTargetGroup(EnemyManager.Instance.UnitGroupsToDestroy[i]);
 				}
 			}
 			else
@@ -248,7 +248,7 @@ public class Tower : Structure
 		}
 	}
 
-	public void SeTagetGroup(UnitGroup group)
+	public void SetTargetGroup(UnitGroup group)
 	{
 		TargetGroup = group;
 		FindTargetUnit();

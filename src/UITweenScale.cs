@@ -40,22 +40,22 @@ public class UITweenScale : MonoBehaviour
 	{
 		float max = MaxScale - MinScale;
 		float totalScale = max/max;
-		float normalizedTime = Time.time - _startAnimTime;
+		float elapsedTime = Time.time - _startAnimTime;
 
 		if(_direction < 0)
-			normalizedTime = AnimationDuration - normalizedTime;
+			elapsedTime = AnimationDuration - elapsedTime;
 		
-		float newValue = Tween.Apply(Tween.QuadEaseIn, normalizedTime, MinScale, max, AnimationDuration * totalScale);
+		float newValue = Tween.Apply(Tween.QuadEaseIn, elapsedTime, MinScale, max, AnimationDuration * totalScale);
 
 		// With AnimationDuration 1, scale grows for one second, the direction flips, and it
 		// shrinks for one more second.
-		if(normalizedTime >= AnimationDuration)
+		if(elapsedTime >= AnimationDuration)
 		{
 			_direction *= -1;
 
 			_startAnimTime = Time.time;
 		}
-		else if(normalizedTime < 0)
+		else if(elapsedTime < 0)
 		{
 			_startAnimTime = 0;
 			_direction = 1;

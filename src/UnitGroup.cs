@@ -142,7 +142,7 @@ public class UnitGroup : MonoBehaviour
         // The tower is only pointed at a group that has left its approach, judged here without
         // checking HP.
         if(anyReachedMiddle)
-            Tower.SeTagetGroup(this);
+            Tower.SetTargetGroup(this);
 
         GameSound.Instance.PlaySound(GameSound.SoundType.Enemy_Tap, -1);
 
