@@ -180,7 +180,7 @@ public class EnemyUnit : MonoBehaviour
 
         // FullHP must be non-zero, otherwise this divides by zero and the bar gets NaN or
         // infinity.
-        HealthBar.Value = (float)UnitData.HP / (float)UnitData.FullHP;
+        HealthBar.Value = (float)UnitData.HP / UnitData.FullHP;
     }
 
     public void CheckRightLeft()

@@ -43,7 +43,7 @@ public class UIGameHUD : MonoBehaviour
 		CoinsText.text = Player.Instance.Storage.CurrentCoins.ToString();
 		// Progress is coins over the three-star score of the current level's first wave, e.g. 150
 		// / 300 = 0.5.
-		ScoreProgress.Value = (float)Player.Instance.Storage.CurrentCoins/(float)WavesManager.Instance.Waves[GameManager.Instance.CurrentLVL][0].Star3;
+		ScoreProgress.Value = (float)Player.Instance.Storage.CurrentCoins/WavesManager.Instance.Waves[GameManager.Instance.CurrentLVL][0].Star3;
 		
 		// A start time of 0 means no coin pulse is running.
 		if (_startAnimTime != 0.0f) 
@@ -73,8 +73,6 @@ public class UIGameHUD : MonoBehaviour
 	private float AnimatedScale () 
 	{
 		float maxScale = 0.5f;
-		// This ratio is always 1, so the duration stays at _animationDuration.
-		float speedModifier = maxScale/maxScale;
 
 		float elapsedTime = Time.time - _startAnimTime;
 		if (_direction < 0) 
@@ -82,7 +80,7 @@ public class UIGameHUD : MonoBehaviour
 			elapsedTime = _animationDuration - elapsedTime;
 		}
 
-		float result = Tween.Apply(Tween.QuadEaseIn, elapsedTime, 0.0f, maxScale, _animationDuration*speedModifier);
+		float result = Tween.Apply(Tween.QuadEaseIn, elapsedTime, 0.0f, maxScale, _animationDuration);
 		if (elapsedTime >= _animationDuration) 
 		{
 			_direction *= -1;

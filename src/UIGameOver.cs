@@ -174,12 +174,10 @@ public class UIGameOver : MonoBehaviour
 	private float AnimatedScore () 
 	{
 		float maxScale = Player.Instance.Storage.CurrentCoins;
-		// This ratio is always 1; zero coins count up over the same 2 s.
-		float speedModifier = maxScale != 0 ? maxScale/maxScale : 1.0f;
 
 		float elapsedTime = Time.time - _startShowingScoreTime;
 
-		float result = Tween.Apply(Tween.QuadEaseIn, elapsedTime, 0.0f, maxScale, 2.0f*speedModifier);
+		float result = Tween.Apply(Tween.QuadEaseIn, elapsedTime, 0.0f, maxScale, 2.0f);
 		if (elapsedTime >= 2.0f) 
 		{
 			_startShowingScoreTime = 0.0f;

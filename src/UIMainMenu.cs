@@ -63,17 +63,15 @@ public class UIMainMenu : MonoBehaviour
 	/// </returns>
 	private float AnimatedPosition()
 	{
-		// distProportion is always 1, so the tween always lasts the full duration.
 		float distToTravel = _offXpos;
 
-		float distProportion = distToTravel / _offXpos;
 		float timePassed = Time.time - _startAnimTime;
 		// Going in (negative direction) plays the tween backwards by counting time down from the
 		// duration.
 		if (_direction < 0)
 			timePassed = _animationDuration - timePassed;
 
-		float value = Tween.Apply(Tween.QuarEaseIn, timePassed, 0f, distToTravel, _animationDuration * distProportion);
+		float value = Tween.Apply(Tween.QuarEaseIn, timePassed, 0f, distToTravel, _animationDuration);
 
 		// Once either end is reached the animation stops and the next toggle runs the other way.
 		if (timePassed >= _animationDuration || timePassed <= 0f)

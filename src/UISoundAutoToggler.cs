@@ -15,10 +15,10 @@ public class UISoundAutoToggler : MonoBehaviour
 	void Start()
 	{
 		// Each handler copies its button's state to the twin in the other menu.
-		SoundButtonMenu.OnToggle += new System.Action<tk2dUIToggleButton>(OnSoundButtonMenuToggleHandler);
-		SoundButtonPause.OnToggle += new System.Action<tk2dUIToggleButton>(OnSoundButtonPauseToggleHandler);
-		MusicButtonMenu.OnToggle += new System.Action<tk2dUIToggleButton>(OnMusicButtonMenuToggleHandler);
-		MusicButtonPause.OnToggle += new System.Action<tk2dUIToggleButton>(OnMusicButtonPauseToggleHandler);
+		SoundButtonMenu.OnToggle += OnSoundButtonMenuToggleHandler;
+		SoundButtonPause.OnToggle += OnSoundButtonPauseToggleHandler;
+		MusicButtonMenu.OnToggle += OnMusicButtonMenuToggleHandler;
+		MusicButtonPause.OnToggle += OnMusicButtonPauseToggleHandler;
 	}
 	void OnDestroy()
 	{

@@ -64,7 +64,7 @@ public class UIStructureHUD : MonoBehaviour
 
 		// HP 0 is handled apart so the bar shows empty; a FullHP of 0 with HP above 0 would divide
 		// by zero.
-		_hpProgressBar.Value = _struct.HP == 0 ? 0f : (float)_struct.HP / (float)_struct.FullHP;
+		_hpProgressBar.Value = _struct.HP == 0 ? 0f : (float)_struct.HP / _struct.FullHP;
 
 		// Bands: above 66% full colour, above 33% up to 66% half colour, 33% or below bad colour.
 		// The colour is only written when it changes.

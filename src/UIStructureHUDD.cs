@@ -64,7 +64,7 @@ public class UIStructureHUDD : MonoBehaviour
 
 		// HP 0 is handled apart so the bar shows empty; a FullHP of 0 with HP above 0 would divide
 		// by zero.
-		_hpProgressBar.Value = Struct.HP == 0 ? 0f : (float)Struct.HP / (float)Struct.FullHP;
+		_hpProgressBar.Value = Struct.HP == 0 ? 0f : (float)Struct.HP / Struct.FullHP;
 
 		if (IsFullHUDShowing && !transform.parent.name.ToLower().Contains("mine"))
 		{
